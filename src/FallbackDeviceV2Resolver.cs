@@ -14,6 +14,12 @@ namespace Resolver
 
         private IAudioDeviceCallback m_pIWsCb = null;
 
+        public unsafe FallbackDeviceV2Resolver(IAudioDeviceCallback pIWsCb)
+        {
+            m_pIWsCb = pIWsCb;
+            Module1.Feature_RegisterCallback(DeviceChangeCallbackFn);
+        }
+
         private unsafe void DeviceChangeCallbackFn(sDeviceInst* pDevInst, eFTCbEvent CbEvt, void* pData)
         {
             // The field is copied once, so the null check and the call use the same reference even
