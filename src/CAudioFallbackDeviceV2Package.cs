@@ -33,11 +33,11 @@ namespace Resolver
 
             // Matching is exact and case-sensitive. Any other message is ignored but still returns
             // true.
-            if (Msg.Equals("service_start") == true)
+            if (Msg.Equals("service_start"))
             {
                 Module1.Feature_Init();
             }
-            else if (Msg.Equals("service_stop") == true)
+            else if (Msg.Equals("service_stop"))
             {
                 Module1.Feature_DeInit();
             }

@@ -31,7 +31,7 @@ namespace Resolver
                 // Only default-device changes are forwarded. Other events are dropped.
                 if (CbEvt == eFTCbEvent.eMMCbEvent_DEFAULT_DEVICE_CHANGED)
                 {
-                    LocalCbRef.AudioEndpointsChanged((long)pDevInst->DevNode);
+                    LocalCbRef.AudioEndpointsChanged(pDevInst->DevNode);
                 }
             }
         }
@@ -93,13 +93,11 @@ namespace Resolver
             {
                 IntPtr pFallbackDeviceId = Marshal.StringToHGlobalUni(pItem.FallbackDeviceID);
 
-                char* FallbackDeviceId = (char*)pFallbackDeviceId.ToPointer();
-
                 // bRet is true only if the native setter failed, so the negated return is true
                 // exactly when the fallback ID was set.
                 bRet = false;
 
-                if (Module1.AudFBDeviceV2_SetFallbackDeviceId((sDeviceInst*)device.DeviceInst(), FallbackDeviceId) != true)
+                if (!Module1.AudFBDeviceV2_SetFallbackDeviceId((sDeviceInst*)device.DeviceInst(), (char*)pFallbackDeviceId))
                 {
                     bRet = true;
                 }
