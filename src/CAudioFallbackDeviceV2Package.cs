@@ -35,11 +35,11 @@ namespace Resolver
             // true.
             if (Msg.Equals("service_start"))
             {
-                Module1.Feature_Init();
+                FallbackFeature.Feature_Init();
             }
             else if (Msg.Equals("service_stop"))
             {
-                Module1.Feature_DeInit();
+                FallbackFeature.Feature_DeInit();
             }
 
             return true;

@@ -17,7 +17,7 @@ namespace Resolver
         public unsafe FallbackDeviceV2Resolver(IAudioDeviceCallback pIWsCb)
         {
             m_pIWsCb = pIWsCb;
-            Module1.Feature_RegisterCallback(DeviceChangeCallbackFn);
+            FallbackFeature.Feature_RegisterCallback(DeviceChangeCallbackFn);
         }
 
         private unsafe void DeviceChangeCallbackFn(sDeviceInst* pDevInst, eFTCbEvent CbEvt, void* pData)
@@ -42,7 +42,7 @@ namespace Resolver
             // after.
             using (CDeviceInstM device = new CDeviceInstM(args.Device))
             {
-                Module1.Feature_AddDevice((sDeviceInst*)device.DeviceInst());
+                FallbackFeature.Feature_AddDevice((sDeviceInst*)device.DeviceInst());
             }
         }
 
@@ -50,7 +50,7 @@ namespace Resolver
         {            
             using (CDeviceInstM device = new CDeviceInstM(args.Device))
             {
-                Module1.Feature_RemoveDevice((sDeviceInst*)device.DeviceInst());
+                FallbackFeature.Feature_RemoveDevice((sDeviceInst*)device.DeviceInst());
             }
         }
 
@@ -97,7 +97,7 @@ namespace Resolver
                 // exactly when the fallback ID was set.
                 bRet = false;
 
-                if (!Module1.AudFBDeviceV2_SetFallbackDeviceId((sDeviceInst*)device.DeviceInst(), (char*)pFallbackDeviceId))
+                if (!FallbackFeature.AudFBDeviceV2_SetFallbackDeviceId((sDeviceInst*)device.DeviceInst(), (char*)pFallbackDeviceId))
                 {
                     bRet = true;
                 }

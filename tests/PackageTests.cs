@@ -10,7 +10,7 @@ using SimpleInjector;
 using Windows.Audio;
 using Xunit;
 
-// Module1 is static: one class keeps these tests from running in parallel.
+// FallbackFeature is static: one class keeps these tests from running in parallel.
 public class PackageTests : IAudioDeviceCallback
 {
     private readonly Container m_Container = new();

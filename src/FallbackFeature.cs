@@ -6,7 +6,7 @@ namespace Resolver;
 
 public unsafe delegate void DeviceChangeCallback(sDeviceInst* pDevInst, eFTCbEvent CbEvt, void* pData);
 
-public static unsafe class Module1
+public static unsafe class FallbackFeature
 {
     // Fallback IDs by tracked DevNode; null while stopped.
     private static Dictionary<uint, string> s_Devices;
